@@ -1,0 +1,13 @@
+using UnityEngine;
+using TMPro;
+
+public class PlayerDuellItemScript : MonoBehaviour
+{
+    public TMP_Text playerName;
+    public int playerIndex;
+
+    public void ChoosePlayer() //Spieler wird ausgew瓣hlt
+    {
+        GameObject.FindGameObjectWithTag("Manager").GetComponent<SpielManager>().SelectDuelPlayer(playerIndex);
+    }
+}
