@@ -498,6 +498,7 @@ public class CreateScript : MonoBehaviour, IManager
         {
             _q.ready = false;
             board.ready[currCollum * board.rows + currRow] = false;
+            board.finished = false;
             boardButtonScripts[currCollum][currRow].background.color = red;
         }
 
