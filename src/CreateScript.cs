@@ -127,7 +127,7 @@ public class CreateScript : MonoBehaviour, IManager
     {
         settingsPanel.SetActive(!settingsPanel.activeSelf);
 
-        GetComponent<AudioSource>().volume = settingsScript.settingsData.masterVolume / 100 * (settingsScript.settingsData.musicVolume / 100);
+        GetComponent<AudioSource>().volume = settingsScript.settingsData.masterVolume / 100f * (settingsScript.settingsData.musicVolume / 100f);
     }
 
     public void CloseSettings() //Schlie違t das Settingspanel

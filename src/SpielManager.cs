@@ -234,8 +234,8 @@ public class SpielManager : NetworkBehaviour, IManager
     {
         settingsPanel.SetActive(!settingsPanel.activeSelf);
 
-        audioSource.volume = (float)(settingsScript.settingsData.masterVolume / 100 * (settingsScript.settingsData.musicVolume / 100));
-        soundSource.volume = (float)(settingsScript.settingsData.masterVolume / 100 * (settingsScript.settingsData.soundVolume / 100));
+        audioSource.volume = (float)(settingsScript.settingsData.masterVolume / 100f * (settingsScript.settingsData.musicVolume / 100f));
+        soundSource.volume = (float)(settingsScript.settingsData.masterVolume / 100f * (settingsScript.settingsData.soundVolume / 100f));
     }
     public void CloseSettings()
     {
