@@ -66,10 +66,6 @@ public class MainMenue : MonoBehaviour, IManager
     public void DisplayLobbies(List<CSteamID> lobbyIDs, LobbyDataUpdate_t result)
     {
         joinLoading.text = "";
-        //clean up entries first
-        for (int i = 0; i < lobbyContainer.childCount; i++) {
-            Destroy(lobbyContainer.GetChild(i).gameObject);
-        }
 
         //add retrived lobbies to UI
         for (int i = 0; i < lobbyIDs.Count; i++) {
@@ -97,10 +93,11 @@ public class MainMenue : MonoBehaviour, IManager
                 LobbyItemScript li = Instantiate(lobbyItemPrefab, lobbyContainer).GetComponent<LobbyItemScript>();
                 li.lobbyID = (CSteamID)lobbyIDs[i].m_SteamID;
                 li.nameText.text = SteamMatchmaking.GetLobbyData(((CSteamID)lobbyIDs[i].m_SteamID), "name");
+                lobbieEntries.Add(li);
             }
         }
 
-        if (lobbyContainer.childCount < 1)
+        if (lobbieEntries.Count < 1)
             joinLoading.text = "No Friend Lobbies found...";
 
     }
