@@ -1,26 +1,93 @@
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
-using Mirror;
+using AnotherFileBrowser.Windows;
 using TMPro;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 public class LobbyTests : Szene
 {
+    static string[] Namen(Transform _holder) => Enumerable.Range(0, _holder.childCount).Select(i => _holder.GetChild(i).GetComponent<PlayerItemScript>().nameText.text).ToArray();
+
     [Fact]
     public void SpielerTretenBei()
     {
         SaveBoard("Quiz");
-        Manager<MainMenue>().HostGame();
-        NetworkManager net = GameObject.FindGameObjectWithTag("NetworkManager").GetComponent<NetworkManager>();
-        net.StartClient();
-        SpielManager[] peers = GameObject.FindGameObjectsWithTag("Manager").Select(m => m.GetComponent<SpielManager>()).ToArray();
-        Get<TMP_InputField>(peers[1], "nameInput").text = "Anna";
-        peers[1].SubmitName();
-        net.StartClient();
-        peers = GameObject.FindGameObjectsWithTag("Manager").Select(m => m.GetComponent<SpielManager>()).ToArray();
-        Get<TMP_InputField>(peers[2], "nameInput").text = "Ben";
-        peers[2].SubmitName();
-        foreach (SpielManager p in peers) Assert.Equal(new[] { "Anna", "Ben" }, Get<System.Collections.Generic.List<string>>(p, "playerNames"));
-        Assert.Equal(1, Get<int>(peers[2], "playerID"));
+        SaveBoard("Offen", _finished: false);
+        SpielManager[] p = Spiel("Anna", "Ben");
+        Assert.Equal(1, Get<Transform>(p[0], "boardItemHolder").childCount);
+        Assert.True(Shown(p[0], "hostLobbyUI"));
+        Assert.False(Shown(p[1], "hostLobbyUI") || Shown(p[1], "nameInputFeld"));
+        foreach (SpielManager s in p)
+        {
+            Assert.Equal(new[] { "Anna", "Ben" }, Get<List<string>>(s, "playerNames"));
+            Assert.Equal(new[] { "Anna", "Ben" }, Namen(Get<Transform>(s, "playerLobbyItemHolder")));
+        }
+        Assert.Equal((0, 1), (Get<int>(p[1], "playerID"), Get<int>(p[2], "playerID")));
+    }
+
+    [Fact]
+    public void BrettWahlZeigtObSpielerEsHaben()
+    {
+        SaveBoard("Quiz");
+        SpielManager[] p = Spiel("Anna", "Ben");
+        Get<Transform>(p[0], "boardItemHolder").GetChild(0).GetComponent<BoardItemScript>().Edit();
+        TMP_Text anna = Get<TMP_Text>(p[1], "playerLobbyText");
+        Assert.Equal(("Quiz", Color.white), (anna.text, anna.color));
+        p[0].BoardClick("../x");
+        Assert.Equal(Color.red, anna.color);
+        p[0].BoardClick("Neu");
+        Assert.Equal(("Neu", Color.red), (Get<TMP_Text>(p[2], "playerLobbyText").text, anna.color));
+        SaveBoard("Neu");
+        Directory.Move(data + "/Boards/Neu", data + "/Neu");
+        FileBrowser.choices.Enqueue(data + "/Neu");
+        p[1].UploadBoard();
+        Assert.Equal(Color.white, anna.color);
+    }
+
+    [Fact]
+    public void SpielStartet()
+    {
+        SaveBoard("Quiz", 3, 2);
+        SpielManager[] p = Spiel("Anna", "Ben");
+        p[0].StartGame();
+        Assert.False(Shown(p[1], "playerPanel"));
+        p[0].BoardClick("Quiz");
+        TMP_InputField[] joker = Get<TMP_InputField[]>(p[0], "jokerInputs");
+        (joker[0].text, joker[1].text, joker[2].text) = ("-2", "0", "1");
+        p[0].StartGame();
+        Assert.True(Shown(p[0], "hostPanel"));
+        Assert.Equal(9, Get<Transform>(p[0], "hostBoardHolder").childCount);
+        Assert.Equal("200", Get<Transform>(p[0], "hostBoardHolder").GetChild(2).GetComponent<BoardButtonScript>().wertTxt.text);
+        PlayerItemScript hostItem = Get<Transform>(p[0], "playerHostItemHolder").GetChild(1).GetComponent<PlayerItemScript>();
+        Assert.Equal(("Ben", "2", "0"), (hostItem.nameText.text, hostItem.hostJokerAnz[0].text, hostItem.hostJokerAnz[1].text));
+        foreach (SpielManager s in p.Skip(1))
+        {
+            Assert.True(Shown(s, "playerPanel"));
+            Assert.Equal(9, Get<Transform>(s, "playerBoardHolder").childCount);
+            PlayerItemScript item = Get<Transform>(s, "playerItemHolder").GetChild(0).GetComponent<PlayerItemScript>();
+            Assert.Equal(("Anna", "2x", true, false), (item.nameText.text, item.jokerAnz[0].text, item.joker[0].activeSelf, item.joker[1].activeSelf));
+        }
+        Assert.All(p, s => Assert.False(Shown(s, "loadingScreen")));
+    }
+
+    [Fact]
+    public void FehlendesBrettUndSpaeterSpielerFuehrenZumMenue()
+    {
+        SaveBoard("Quiz");
+        SpielManager[] p = Spiel("Anna");
+        p[0].BoardClick("Quiz");
+        foreach (TMP_InputField joker in Get<TMP_InputField[]>(p[0], "jokerInputs")) joker.text = "1";
+        Directory.Delete(data + "/Boards/Quiz", true);
+        SceneManager.requests.Clear();
+        p[0].StartGame();
+        Assert.Equal(new[] { 0, 0 }, SceneManager.requests);
+        Assert.False(Shown(p[0], "hostPanel") || Shown(p[1], "playerPanel"));
+
+        SceneManager.requests.Clear();
+        GameObject.FindGameObjectWithTag("NetworkManager").GetComponent<Mirror.NetworkManager>().StartClient();
+        Assert.Equal(new[] { 1, 0 }, SceneManager.requests);
     }
 }

@@ -2,6 +2,9 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Linq;
+using Mirror;
+using TMPro;
 using UnityEngine;
 using Xunit;
 
@@ -37,5 +40,31 @@ public abstract class Szene : IDisposable
             for (int j = 0; j < _rows; j++)
                 BoardSaver.SaveQuestion(new Question { categorie = i, index = j, wert = (j + 1) * 100, question = "F" + i + j, answer = "A" + i + j, ready = _finished, mediaSize = new int[4] });
         return board;
+    }
+
+    protected static SpielManager[] Peers() => GameObject.FindGameObjectsWithTag("Manager").Select(m => m.GetComponent<SpielManager>()).ToArray();
+
+    //Der Quizmaster hostet, die Spieler treten nacheinander bei
+    protected static SpielManager[] Spiel(params string[] _spieler)
+    {
+        Manager<MainMenue>().HostGame();
+        foreach (string name in _spieler)
+        {
+            GameObject.FindGameObjectWithTag("NetworkManager").GetComponent<NetworkManager>().StartClient();
+            Get<TMP_InputField>(Peers()[^1], "nameInput").text = name;
+            Peers()[^1].SubmitName();
+        }
+        return Peers();
+    }
+
+    //Anna und Ben spielen auf dem Brett Quiz, das Spiel ist gestartet
+    protected SpielManager[] Gestartet(int _cols = 2, int _rows = 2)
+    {
+        SaveBoard("Quiz", _cols, _rows);
+        SpielManager[] p = Spiel("Anna", "Ben");
+        p[0].BoardClick("Quiz");
+        foreach (TMP_InputField joker in Get<TMP_InputField[]>(p[0], "jokerInputs")) joker.text = "1";
+        p[0].StartGame();
+        return p;
     }
 }
