@@ -776,13 +776,13 @@ public class SpielManager : NetworkBehaviour, IManager
         if (question >= board.categorieNames.Length * board.rows - board.doubleForLast) hostDoubleImage.SetActive(true);
         else hostDoubleImage.SetActive(false);
 
-        CloseQuestionRPC();
+        CloseQuestionRPC(questionAnswered[currCol, currRow], question);
     }
     [ClientRpc]
-    private void CloseQuestionRPC()
+    private void CloseQuestionRPC(bool _answered, int _question)
     {
         audioSource.Stop();
-        if (questionAnswered[currCol, currRow])
+        if (_answered)
         {
             boardButtonScripts[currCol][currRow].background.color = questionInactiveColor;
         }
@@ -793,7 +793,7 @@ public class SpielManager : NetworkBehaviour, IManager
 
         if (isServer) return;
 
-        if (question >= board.categorieNames.Length * board.rows - board.doubleForLast) doubleImage.SetActive(true);
+        if (_question >= board.categorieNames.Length * board.rows - board.doubleForLast) doubleImage.SetActive(true);
         else doubleImage.SetActive(false);
 
         questionPanel.SetActive(false);

@@ -57,10 +57,11 @@ public abstract class Szene : IDisposable
         return Peers();
     }
 
-    //Anna und Ben spielen auf dem Brett Quiz, das Spiel ist gestartet
-    protected SpielManager[] Gestartet(int _cols = 2, int _rows = 2)
+    //Anna und Ben spielen auf dem 2x2-Brett Quiz mit diesen Fragen, das Spiel ist gestartet
+    protected static SpielManager[] Gestartet(params Question[] _fragen)
     {
-        SaveBoard("Quiz", _cols, _rows);
+        SaveBoard("Quiz");
+        foreach (Question q in _fragen) BoardSaver.SaveQuestion(q);
         SpielManager[] p = Spiel("Anna", "Ben");
         p[0].BoardClick("Quiz");
         foreach (TMP_InputField joker in Get<TMP_InputField[]>(p[0], "jokerInputs")) joker.text = "1";
