@@ -881,7 +881,7 @@ public class SpielManager : NetworkBehaviour, IManager
         selectStarterButtonLinks.SetActive(true);
         selectStarterButtonRechts.SetActive(true);
         wrongAnswerDuelBtn.SetActive(true);
-        closeQuestionBtn.SetActive(false);
+        closeDuelBtn.SetActive(false);
 
         hostDuelSettingsPanel.SetActive(false);
         hostDuelPlayPanel.SetActive(true);
@@ -1022,7 +1022,7 @@ public class SpielManager : NetworkBehaviour, IManager
         }
 
         wrongAnswerDuelBtn.SetActive(false);
-        closeQuestionBtn.SetActive(true);
+        closeDuelBtn.SetActive(true);
         WrongAnswerDuelRPC();
     }
     [ClientRpc]
@@ -1054,7 +1054,7 @@ public class SpielManager : NetworkBehaviour, IManager
         PunkteChangedRPC(choosenDuelPlayers[1], playerPunkte[choosenDuelPlayers[1]] + duelEinsatz / 2, 0);
 
         wrongAnswerDuelBtn.SetActive(false);
-        closeQuestionBtn.SetActive(true);
+        closeDuelBtn.SetActive(true);
         DrawDuelRPC();
     }
     [ClientRpc]

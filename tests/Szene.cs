@@ -31,11 +31,12 @@ public abstract class Szene : IDisposable
     protected static T Manager<T>() => GameObject.FindGameObjectWithTag("Manager").GetComponent<T>();
 
     //Speichert ein Brett mit Fragen ueber BoardSaver, jede Frage (Wert (Zeile+1)*100) bereit
-    protected static Board SaveBoard(string _name, int _cols = 2, int _rows = 2, bool _finished = true)
+    protected static Board SaveBoard(string _name, int _cols = 2, int _rows = 2, bool _finished = true, Duel _duel = null)
     {
-        Board board = new Board { boardName = _name, categorieNames = new string[_cols], rows = _rows, finished = _finished, ready = new bool[_cols * _rows], strafeMultiplier = 0.5f, doubleForLast = 1 };
+        Board board = new Board { boardName = _name, categorieNames = new string[_cols], rows = _rows, finished = _finished, ready = new bool[_cols * _rows], strafeMultiplier = 0.5f, doubleForLast = 1, duels = _duel == null ? 0 : 1 };
         for (int i = 0; i < _cols; i++) board.categorieNames[i] = "Kat" + i;
         BoardSaver.SaveBoard(board);
+        if (_duel != null) BoardSaver.SaveDuel(_duel);
         for (int i = 0; i < _cols; i++)
             for (int j = 0; j < _rows; j++)
                 BoardSaver.SaveQuestion(new Question { categorie = i, index = j, wert = (j + 1) * 100, question = "F" + i + j, answer = "A" + i + j, ready = _finished, mediaSize = new int[4] });
@@ -58,11 +59,15 @@ public abstract class Szene : IDisposable
     }
 
     //Anna und Ben spielen auf dem 2x2-Brett Quiz mit diesen Fragen, das Spiel ist gestartet
-    protected static SpielManager[] Gestartet(params Question[] _fragen)
+    protected SpielManager[] Gestartet(params Question[] _fragen)
     {
-        SaveBoard("Quiz");
+        if (!Directory.Exists(data + "/Boards/Quiz")) SaveBoard("Quiz");
         foreach (Question q in _fragen) BoardSaver.SaveQuestion(q);
-        SpielManager[] p = Spiel("Anna", "Ben");
+        return Starte(Spiel("Anna", "Ben"));
+    }
+
+    protected static SpielManager[] Starte(SpielManager[] p)
+    {
         p[0].BoardClick("Quiz");
         foreach (TMP_InputField joker in Get<TMP_InputField[]>(p[0], "jokerInputs")) joker.text = "1";
         p[0].StartGame();
