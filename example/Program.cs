@@ -61,6 +61,7 @@ public static class Program
         {
             object target = Scenes.Get<object>(GameObject.FindGameObjectWithTag("Manager").GetComponent<IManager>(), words[0]);
             if (target is TMP_Dropdown d) d.value = int.Parse(words[1].Substring(2));
+            else if (target is TMP_InputField[] felder) for (int i = 0; i < felder.Length; i++) felder[i].text = words[1].Substring(2).Split(' ')[i];
             else ((TMP_InputField)target).text = words[1].Substring(2);
         }
         else
