@@ -14,7 +14,7 @@ public class MenueTests : Szene
 
     static Lobby OffeneLobby(string _host, bool _freund)
     {
-        Lobby l = SteamMatchmaking.AddLobby(ELobbyType.k_ELobbyTypePublic, 4);
+        Lobby l = SteamMatchmaking.AddLobby(4);
         if (_host != null) l.data["hostName"] = _host;
         l.data["name"] = _host + "'s Lobby";
         l.data["HostAddress"] = "7656" + l.id;

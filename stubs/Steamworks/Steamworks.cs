@@ -15,16 +15,16 @@ namespace Steamworks
         public override string ToString() => m_SteamID.ToString();
     }
 
-    public enum EResult { k_EResultOK = 1, k_EResultFail = 2 }
-    public enum ELobbyType { k_ELobbyTypePrivate, k_ELobbyTypeFriendsOnly, k_ELobbyTypePublic }
-    public enum ELobbyDistanceFilter { k_ELobbyDistanceFilterClose, k_ELobbyDistanceFilterDefault, k_ELobbyDistanceFilterFar, k_ELobbyDistanceFilterWorldwide }
-    [Flags] public enum EFriendFlags { k_EFriendFlagImmediate = 4, k_EFriendFlagAll = 0xFFFF }
+    public enum EResult { k_EResultOK = 1 }
+    public enum ELobbyType { k_ELobbyTypePublic = 2 }
+    public enum ELobbyDistanceFilter { k_ELobbyDistanceFilterDefault = 1 }
+    public enum EFriendFlags { k_EFriendFlagAll = 0xFFFF }
 
     public struct LobbyCreated_t { public EResult m_eResult; public ulong m_ulSteamIDLobby; }
     public struct LobbyEnter_t { public ulong m_ulSteamIDLobby; }
-    public struct GameLobbyJoinRequested_t { public CSteamID m_steamIDLobby; public CSteamID m_steamIDFriend; }
+    public struct GameLobbyJoinRequested_t { public CSteamID m_steamIDLobby; }
     public struct LobbyMatchList_t { public uint m_nLobbiesMatching; }
-    public struct LobbyDataUpdate_t { public ulong m_ulSteamIDLobby; public ulong m_ulSteamIDMember; public byte m_bSuccess; }
+    public struct LobbyDataUpdate_t { public ulong m_ulSteamIDLobby; }
 
     public class Callback<T>
     {
@@ -48,9 +48,7 @@ namespace Steamworks
     public class Lobby
     {
         public CSteamID id;
-        public ELobbyType type;
         public int maxMembers;
-        public readonly List<CSteamID> members = new List<CSteamID>();
         public readonly Dictionary<string, string> data = new Dictionary<string, string>();
     }
 
@@ -83,27 +81,23 @@ namespace Steamworks
 
         static Lobby Find(CSteamID id) => lobbies.FirstOrDefault(l => l.id.m_SteamID == id.m_SteamID);
 
-        public static Lobby AddLobby(ELobbyType type, int maxMembers)
+        public static Lobby AddLobby(int maxMembers)
         {
-            Lobby lobby = new Lobby { id = new CSteamID(nextLobby++), type = type, maxMembers = maxMembers };
+            Lobby lobby = new Lobby { id = new CSteamID(nextLobby++), maxMembers = maxMembers };
             lobbies.Add(lobby);
             return lobby;
         }
 
         public static void CreateLobby(ELobbyType eLobbyType, int cMaxMembers)
         {
-            Lobby lobby = AddLobby(eLobbyType, cMaxMembers);
-            lobby.members.Add(SteamUser.user);
+            Lobby lobby = AddLobby(cMaxMembers);
             Callback<LobbyCreated_t>.Post(new LobbyCreated_t { m_eResult = EResult.k_EResultOK, m_ulSteamIDLobby = lobby.id.m_SteamID });
             Callback<LobbyEnter_t>.Post(new LobbyEnter_t { m_ulSteamIDLobby = lobby.id.m_SteamID });
         }
 
         public static void JoinLobby(CSteamID steamIDLobby)
         {
-            Lobby lobby = Find(steamIDLobby);
-            if (lobby == null || lobby.members.Count >= lobby.maxMembers) return;
-            if (!lobby.members.Contains(SteamUser.user)) lobby.members.Add(SteamUser.user);
-            Callback<LobbyEnter_t>.Post(new LobbyEnter_t { m_ulSteamIDLobby = lobby.id.m_SteamID });
+            if (Find(steamIDLobby) != null) Callback<LobbyEnter_t>.Post(new LobbyEnter_t { m_ulSteamIDLobby = steamIDLobby.m_SteamID });
         }
 
         public static bool SetLobbyData(CSteamID steamIDLobby, string pchKey, string pchValue)
@@ -119,7 +113,7 @@ namespace Steamworks
 
         public static void RequestLobbyList()
         {
-            matches = lobbies.Where(l => l.type == ELobbyType.k_ELobbyTypePublic).ToList();
+            matches = lobbies.ToList();
             Callback<LobbyMatchList_t>.Post(new LobbyMatchList_t { m_nLobbiesMatching = (uint)matches.Count });
         }
 
@@ -127,7 +121,7 @@ namespace Steamworks
 
         public static bool RequestLobbyData(CSteamID steamIDLobby)
         {
-            Callback<LobbyDataUpdate_t>.Post(new LobbyDataUpdate_t { m_ulSteamIDLobby = steamIDLobby.m_SteamID, m_ulSteamIDMember = steamIDLobby.m_SteamID, m_bSuccess = 1 });
+            Callback<LobbyDataUpdate_t>.Post(new LobbyDataUpdate_t { m_ulSteamIDLobby = steamIDLobby.m_SteamID });
             return true;
         }
     }

@@ -120,8 +120,7 @@ namespace UnityEngine
         // Regel 3: Coroutinen laufen sofort bis zum Ende
         public Coroutine StartCoroutine(IEnumerator routine)
         {
-            while (routine.MoveNext())
-                if (routine.Current is IEnumerator inner) StartCoroutine(inner);
+            while (routine.MoveNext()) { }
             return new Coroutine();
         }
     }
@@ -159,7 +158,6 @@ namespace UnityEngine
     {
         public float x, y;
         public Vector2(float x, float y) { this.x = x; this.y = y; }
-        public override string ToString() => "(" + x + ", " + y + ")";
     }
 
     public struct Color
@@ -169,7 +167,6 @@ namespace UnityEngine
         public static Color white => new Color(1, 1, 1);
         public static Color red => new Color(1, 0, 0);
         public static Color black => new Color(0, 0, 0);
-        public override string ToString() => "RGBA(" + r + ", " + g + ", " + b + ", " + a + ")";
     }
 
     public static class Mathf

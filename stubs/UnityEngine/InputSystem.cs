@@ -72,13 +72,13 @@ namespace UnityEngine.InputSystem
 
     public static class InputControlPath
     {
-        public enum HumanReadableStringOptions { None, OmitDevice }
+        public enum HumanReadableStringOptions { OmitDevice }
 
+        //"<Keyboard>/b" ohne Geraet: "B"
         public static string ToHumanReadableString(string path, HumanReadableStringOptions options)
         {
             string control = path.Substring(path.LastIndexOf('/') + 1);
-            control = char.ToUpperInvariant(control[0]) + control.Substring(1);
-            return options == HumanReadableStringOptions.OmitDevice ? control : path.Substring(1, path.IndexOf('>') - 1) + " " + control;
+            return char.ToUpperInvariant(control[0]) + control.Substring(1);
         }
     }
 

@@ -41,7 +41,7 @@ namespace UnityEngine
         }
     }
 
-    public enum AudioType { MPEG, WAV }
+    public enum AudioType { MPEG }
 
     public class AudioClip : Object
     {
@@ -67,7 +67,6 @@ namespace UnityEngine
     public struct Resolution
     {
         public int width, height;
-        public override string ToString() => width + " x " + height;
     }
 
     public static class Screen
