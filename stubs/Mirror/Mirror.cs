@@ -65,13 +65,14 @@ namespace Mirror
             Peer old = Peer.current;
             Peer.current = new Peer();
             Peer.all.Add(Peer.current);
-            if (Peer.host == null) SceneManager.LoadScene(onlineScene);
-            else
+            if (Peer.host == null)
             {
-                SceneManager.requests.Add(onlineScene);
-                SceneManager.builders[onlineScene]();
+                SceneManager.LoadScene(onlineScene);
+                return;
             }
-            if (Peer.host != null) Peer.current = old;
+            SceneManager.requests.Add(onlineScene);
+            SceneManager.builders[onlineScene]();
+            Peer.current = old;
         }
     }
 
