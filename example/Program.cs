@@ -9,11 +9,16 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 public static class Program
 {
+    static int peer;
+
     public static void Main()
     {
+        //Die Spieler spielen auf deutschen Rechnern: der Editor liest Zahlen wie "0,5" deutsch
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         Scenes.Launch(Application.persistentDataPath);
         object manager = null;
         Dictionary<string, string> before = new Dictionary<string, string>();
@@ -24,50 +29,75 @@ public static class Program
             World.EndFrame();
 
             //Was sich am Bildschirm geaendert hat
-            object now = GameObject.FindGameObjectWithTag("Manager").GetComponent<IManager>();
+            object now = Manager().GetComponent<IManager>();
             if (now != manager)
             {
-                Console.WriteLine("-- " + now.GetType().Name + " (scene " + SceneManager.requests.LastOrDefault() + ")");
+                Console.WriteLine("-- " + now.GetType().Name + " (scene " + SceneManager.requests.LastOrDefault() + ", peer " + peer + ")");
                 before.Clear();
             }
             Dictionary<string, string> after = Shown(now);
             foreach (KeyValuePair<string, string> e in after)
-                if (before.GetValueOrDefault(e.Key, e.Value.StartsWith('"') ? "\"\"" : "hidden") != e.Value)
+                if (before.TryGetValue(e.Key, out string old) ? old != e.Value : !new[] { "hidden", "\"\"", "#FFFFFF", "silent", "[]" }.Contains(e.Value))
                     Console.WriteLine("   " + e.Key + ": " + e.Value);
             manager = now;
             before = after;
         }
     }
 
+    //Der Manager des gewaehlten Peers: 0 der Host, dann die Spieler in der Reihenfolge ihres Beitritts
+    static GameObject Manager()
+    {
+        GameObject[] managers = GameObject.FindGameObjectsWithTag("Manager");
+        return managers.ElementAtOrDefault(peer) ?? managers[0];
+    }
+
     static Dictionary<string, string> Shown(object _manager)
     {
         Dictionary<string, string> shown = new Dictionary<string, string>();
+        Behaviour[] all = UnityEngine.Object.FindObjectsOfType<Behaviour>();
         foreach (FieldInfo f in _manager.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
         {
             object v = f.GetValue(_manager);
             if (v is GameObject go) shown[f.Name] = go.activeSelf ? "shown" : "hidden";
-            if (v is TMP_Text t) shown[f.Name] = "\"" + t.text + "\"";
+            if (v is TMP_Text t) shown[f.Name] = "\"" + t.text + "\"" + (t.color.Equals(Color.white) ? "" : " " + Hex(t.color));
             if (v is TMP_InputField i) shown[f.Name] = "\"" + i.text + "\"";
+            if (v is Image b) shown[f.Name] = Hex(b.color);
+            if (v is RawImage r) shown[f.Name] = r.gameObject.activeSelf && r.texture != null ? r.texture.width + "x" + r.texture.height : "hidden";
+            if (v is AudioSource a) shown[f.Name] = a.playing == null ? "silent" : "plays " + a.playing.length.ToString("0.00") + " s";
+            //Liste aus Prefabs: die Eintraege in ihrer Reihenfolge
+            if (v is Transform h) shown[f.Name] = "[" + string.Join(" | ", Enumerable.Range(0, h.childCount).Select(c => Item(h.GetChild(c).gameObject, all))) + "]";
         }
         return shown;
     }
+
+    //Die Texte eines Eintrags: seine Textfelder und die seiner Skripte
+    static string Item(GameObject _item, Behaviour[] _all) => string.Join(" ", _all.Where(s => s.gameObject == _item).SelectMany(s => s is MonoBehaviour
+        ? s.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SelectMany(f => Texts(f.GetValue(s)))
+        : Texts(s)).Where(x => x != ""));
+
+    static IEnumerable<string> Texts(object _o) => _o is Array a ? a.Cast<object>().SelectMany(Texts)
+        : _o is TMP_Text t ? new[] { t.text } : _o is TMP_InputField i ? new[] { i.text } : new string[0];
+
+    static string Hex(Color _c) => "#" + string.Concat(new[] { _c.r, _c.g, _c.b }.Select(x => ((int)Math.Round(x * 255)).ToString("X2")));
 
     static void Input(string _line)
     {
         string[] words = _line.Split(' ', 2);
         if (words[0] == "pick") FileBrowser.choices.Enqueue(words[1]);
         else if (words[0] == "press") Keyboard.Press(words[1]);
-        else if (words.Length > 1 && words[1].StartsWith("= "))
+        else if (words[0] == "peer") peer = int.Parse(words[1]);
+        else if (words.Length > 1 && (words[1] == "=" || words[1].StartsWith("= ")))
         {
-            object target = Scenes.Get<object>(GameObject.FindGameObjectWithTag("Manager").GetComponent<IManager>(), words[0]);
-            if (target is TMP_Dropdown d) d.value = int.Parse(words[1].Substring(2));
-            else if (target is TMP_InputField[] felder) for (int i = 0; i < felder.Length; i++) felder[i].text = words[1].Substring(2).Split(' ')[i];
-            else ((TMP_InputField)target).text = words[1].Substring(2);
+            object target = Scenes.Get<object>(Manager().GetComponent<IManager>(), words[0]);
+            string text = words[1].Substring(Math.Min(2, words[1].Length));
+            if (target is TMP_Dropdown d) d.value = int.Parse(text);
+            else if (target is TMP_InputField[] felder) for (int i = 0; i < felder.Length; i++) felder[i].text = text.Split(' ')[i];
+            else ((TMP_InputField)target).text = text;
         }
         else
         {
             //Klick: die oeffentliche Methode dieses Namens, die des Managers zuerst
-            GameObject manager = GameObject.FindGameObjectWithTag("Manager");
+            GameObject manager = Manager();
             MonoBehaviour script = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().OrderBy(s => s.gameObject != manager)
                 .First(s => s.GetType().GetMethod(words[0]) != null);
             MethodInfo m = script.GetType().GetMethod(words[0]);

@@ -188,7 +188,7 @@ namespace UnityEngine
     public static class Application
     {
         // Regel 5: eine Einstellung; Tests setzen einen frischen Ordner
-        public static string persistentDataPath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "QuizGame");
+        public static string persistentDataPath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "QuizGame");
         public static string version = "0.0.0";
     }
 
