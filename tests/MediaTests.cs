@@ -59,6 +59,7 @@ public class MediaTests : Szene
         Waehle(Path.GetFullPath("data/ton.mp3"), () => c.SelectAudio(false));
         Assert.Equal("RIFF", System.Text.Encoding.ASCII.GetString(Frage.audio, 0, 4));
         Assert.Equal(Frage.answerAudio.Length, Frage.mediaSize[3]);
+        Assert.Equal(4032, Get<AudioClip>(c, "answerSound").samples);
         Assert.True(Shown(c, "frageSoundButton") && Shown(c, "antwortSoundButton"));
         c.PlayAudio(false);
         Assert.Same(Get<AudioClip>(c, "answerSound"), c.GetComponent<AudioSource>().playing);
