@@ -54,7 +54,7 @@ public static class Program
     static Dictionary<string, string> Shown(object _manager)
     {
         Dictionary<string, string> shown = new Dictionary<string, string>();
-        Behaviour[] all = UnityEngine.Object.FindObjectsOfType<Behaviour>();
+        ILookup<GameObject, Behaviour> byObject = UnityEngine.Object.FindObjectsOfType<Behaviour>().ToLookup(s => s.gameObject);
         foreach (FieldInfo f in _manager.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
         {
             object v = f.GetValue(_manager);
@@ -65,13 +65,13 @@ public static class Program
             if (v is RawImage r) shown[f.Name] = r.gameObject.activeSelf && r.texture != null ? r.texture.width + "x" + r.texture.height : "hidden";
             if (v is AudioSource a) shown[f.Name] = a.playing == null ? "silent" : "plays " + a.playing.length.ToString("0.00") + " s";
             //Liste aus Prefabs: die Eintraege in ihrer Reihenfolge
-            if (v is Transform h) shown[f.Name] = "[" + string.Join(" | ", Enumerable.Range(0, h.childCount).Select(c => Item(h.GetChild(c).gameObject, all))) + "]";
+            if (v is Transform h) shown[f.Name] = "[" + string.Join(" | ", Enumerable.Range(0, h.childCount).Select(c => Item(byObject[h.GetChild(c).gameObject]))) + "]";
         }
         return shown;
     }
 
     //Die Texte eines Eintrags: seine Textfelder und die seiner Skripte
-    static string Item(GameObject _item, Behaviour[] _all) => string.Join(" ", _all.Where(s => s.gameObject == _item).SelectMany(s => s is MonoBehaviour
+    static string Item(IEnumerable<Behaviour> _scripts) => string.Join(" ", _scripts.SelectMany(s => s is MonoBehaviour
         ? s.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SelectMany(f => Texts(f.GetValue(s)))
         : Texts(s)).Where(x => x != ""));
 
