@@ -17,7 +17,7 @@ public static class Program
 
     public static void Main()
     {
-        //Die Spieler spielen auf deutschen Rechnern: der Editor liest Zahlen wie "0,5" deutsch
+        //Die Spieler spielen auf deutschen Rechnern
         CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         Scenes.Launch(Application.persistentDataPath);
         object manager = null;

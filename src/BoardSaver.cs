@@ -119,7 +119,7 @@ public class BoardSaver : MonoBehaviour
         {
             BinaryFormatter formatter = new BinaryFormatter();
             formatter.Binder = new SaveDataBinder();
-            FileStream stream = new FileStream(path + "/BoardInfo.BrainLag", FileMode.Open);
+            using FileStream stream = new FileStream(path + "/BoardInfo.BrainLag", FileMode.Open);
 
             Board board = formatter.Deserialize(stream) as Board;
             stream.Close();
@@ -137,7 +137,7 @@ public class BoardSaver : MonoBehaviour
         {
             BinaryFormatter formatter = new BinaryFormatter();
             formatter.Binder = new SaveDataBinder();
-            FileStream stream = new FileStream(path + "/Questions/" + _name + ".BrainLag", FileMode.Open);
+            using FileStream stream = new FileStream(path + "/Questions/" + _name + ".BrainLag", FileMode.Open);
 
             Question question = formatter.Deserialize(stream) as Question;
             stream.Close();
@@ -154,7 +154,7 @@ public class BoardSaver : MonoBehaviour
         {
             BinaryFormatter formatter = new BinaryFormatter();
             formatter.Binder = new SaveDataBinder();
-            FileStream stream = new FileStream(path + "/Questions/D-" + _index.ToString() + ".BrainLag", FileMode.Open);
+            using FileStream stream = new FileStream(path + "/Questions/D-" + _index.ToString() + ".BrainLag", FileMode.Open);
 
             Duel duel = formatter.Deserialize(stream) as Duel;
             stream.Close();

@@ -201,7 +201,7 @@ public class CreateScript : MonoBehaviour, IManager
         int _collums = board.categorieNames.Length;
         int _rows = board.rows;
         boardHolder.GetComponent<GridLayoutGroup>().cellSize = new Vector2(1650 / (_collums + 0.5f), 950 / (_rows + 1.5f));
-        boardHolder.GetComponent<GridLayoutGroup>().spacing = new Vector2(1650 / ((_collums + 0.5f) * (_collums - 1) * 2), 950 / ((_rows + 1.5f) * _rows * 2));
+        boardHolder.GetComponent<GridLayoutGroup>().spacing = new Vector2(_collums > 1 ? 1650 / ((_collums + 0.5f) * (_collums - 1) * 2) : 0, 950 / ((_rows + 1.5f) * _rows * 2));
 
         questions = new List<List<Question>>();
 
@@ -273,7 +273,7 @@ public class CreateScript : MonoBehaviour, IManager
     {
         if (!newBoard)
         {
-            board.strafeMultiplier = float.Parse(strafeMultiplierInput.text);
+            board.strafeMultiplier = float.Parse(strafeMultiplierInput.text.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture);
             board.doubleForLast = int.Parse(doubleForLastInput.text);
 
             BoardSaver.SaveBoard(board);
@@ -294,14 +294,14 @@ public class CreateScript : MonoBehaviour, IManager
                 }
                 board.rows = int.Parse(rowsInput.text);
                 board.ready = new bool[board.categorieNames.Length * board.rows];
-                board.strafeMultiplier = float.Parse(strafeMultiplierInput.text);
+                board.strafeMultiplier = float.Parse(strafeMultiplierInput.text.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture);
                 board.doubleForLast = int.Parse(doubleForLastInput.text);
                 BoardSaver.SaveBoard(board);
 
                 int _collums = board.categorieNames.Length;
                 int _rows = board.rows;
                 boardHolder.GetComponent<GridLayoutGroup>().cellSize = new Vector2(1650 / (_collums + 0.5f), 950 / (_rows + 1.5f));
-                boardHolder.GetComponent<GridLayoutGroup>().spacing = new Vector2(1650 / ((_collums + 0.5f) * (_collums - 1) * 2), 950 / ((_rows + 1.5f) * _rows * 2));
+                boardHolder.GetComponent<GridLayoutGroup>().spacing = new Vector2(_collums > 1 ? 1650 / ((_collums + 0.5f) * (_collums - 1) * 2) : 0, 950 / ((_rows + 1.5f) * _rows * 2));
                 questions = new List<List<Question>>();
 
                 questions = new List<List<Question>>();
@@ -414,7 +414,7 @@ public class CreateScript : MonoBehaviour, IManager
             Destroy(lineupItems[i].gameObject);
         }
         lineupItems = new List<LineUpItemScript>();
-        if (_q.type == 2)
+        if (_q.type == 2 || (_q.type == 7 && _q.lineup != null))
         {
             for (int i = 0; i < _q.lineup.Length; i++)
             {
@@ -470,7 +470,7 @@ public class CreateScript : MonoBehaviour, IManager
         _q.question = frageInput.text;
         _q.answer = antwortInput.text;
 
-        if (_q.type == 2)
+        if (_q.type == 2 || _q.type == 7)
         {
             _q.lineup = new string[lineupItems.Count];
             for (int i = 0; i < _q.lineup.Length; i++)

@@ -167,7 +167,7 @@ public class SettingsScript : MonoBehaviour
         {
             BinaryFormatter formatter = new BinaryFormatter();
             formatter.Binder = new SaveDataBinder();
-            FileStream stream = new FileStream(Application.persistentDataPath + "/Settings.QuizConfig", FileMode.Open);
+            using FileStream stream = new FileStream(Application.persistentDataPath + "/Settings.QuizConfig", FileMode.Open);
 
             SettingsData loadSettings = formatter.Deserialize(stream) as SettingsData;
             stream.Close();
@@ -204,11 +204,11 @@ public class SettingsScript : MonoBehaviour
     //Wechselt Tabs in Settings-Panel
     public void SwitchPanel(int _panel)
     {
-        tabs[_panel].SetActive(true);
-        tabBtns[_panel].color = selec;
-
         tabs[currentSetPanel].SetActive(false);
         tabBtns[currentSetPanel].color = notSelec;
+
+        tabs[_panel].SetActive(true);
+        tabBtns[_panel].color = selec;
 
         // Remembered so the next switch knows which tab to hide.
         currentSetPanel = _panel;

@@ -339,6 +339,9 @@ public class SpielManager : NetworkBehaviour, IManager
     private void PlayerJoinTRPC(NetworkConnection target, string[] _namen, string _currBoardName)
     {
         playerID = _namen.Length;
+        for (int i = 0; i < playerLobbyItemHolder.childCount; i++) Destroy(playerLobbyItemHolder.GetChild(i).gameObject);
+        playerNames.Clear();
+        playerPunkte.Clear();
         for (int i = 0; i < playerID; i++)
         {
             GameObject nameItem = Instantiate(playerLobbyItemPrefab, playerLobbyItemHolder);
@@ -404,12 +407,12 @@ public class SpielManager : NetworkBehaviour, IManager
     {
         if (currBoardName == "") return;
 
-        started = true;
-
         for (int i = 0; i < 3; i++)
         {
             joker[i] = Mathf.Abs(int.Parse(jokerInputs[i].text));
         }
+
+        started = true;
         StartGameRPC(currBoardName, joker);
     }
     [ClientRpc]
@@ -464,7 +467,7 @@ public class SpielManager : NetworkBehaviour, IManager
         questionAnswered = new bool[col, row];
 
         hostBoardHolder.GetComponent<GridLayoutGroup>().cellSize = new Vector2(1300 / ((float)col + 0.5f), 700 / ((float)row + 1.5f));
-        hostBoardHolder.GetComponent<GridLayoutGroup>().spacing = new Vector2(1300 / (((float)col + 0.5f) * (col - 1) * 2f), 700 / (((float)row + 1.5f) * row * 2f));
+        hostBoardHolder.GetComponent<GridLayoutGroup>().spacing = new Vector2(col > 1 ? 1300 / (((float)col + 0.5f) * (col - 1) * 2f) : 0, 700 / (((float)row + 1.5f) * row * 2f));
 
         boardButtonScripts = new List<List<BoardButtonScript>>();
         for (int _col = 0; _col < col; _col++)
@@ -512,7 +515,7 @@ public class SpielManager : NetworkBehaviour, IManager
         int row = board.rows;
 
         playerBoardHolder.GetComponent<GridLayoutGroup>().cellSize = new Vector2(1500 / ((float)col + 0.5f), 750 / ((float)row + 1.5f));
-        playerBoardHolder.GetComponent<GridLayoutGroup>().spacing = new Vector2(1500 / (((float)col + 0.5f) * (col - 1) * 2f), 750 / (((float)row + 1.5f) * row * 2f));
+        playerBoardHolder.GetComponent<GridLayoutGroup>().spacing = new Vector2(col > 1 ? 1500 / (((float)col + 0.5f) * (col - 1) * 2f) : 0, 750 / (((float)row + 1.5f) * row * 2f));
 
         boardButtonScripts = new List<List<BoardButtonScript>>();
         for (int _col = 0; _col < col; _col++)
@@ -809,6 +812,8 @@ public class SpielManager : NetworkBehaviour, IManager
         choosenDuel = -1;
         choosenDuelPlayers = new List<int>();
         playerDuelSelected = new List<PlayerDuellItemScript>();
+        foreach (Transform _holder in new[] { duelHolder, playerDuelHolder, playerDuelSelectedHolder })
+            for (int _i = 0; _i < _holder.childCount; _i++) Destroy(_holder.GetChild(_i).gameObject);
         for (int _i = 0; _i < duels.Count; _i++)
         {
             DuelItemScript duelItem = Instantiate(duelItemPrefab, duelHolder).GetComponent<DuelItemScript>();

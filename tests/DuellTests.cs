@@ -44,6 +44,12 @@ public class DuellTests : Szene
         Assert.Equal(new[] { 0, 1 }, Get<List<int>>(host, "choosenDuelPlayers"));
         host.SelectDuelPlayer(2);
         Assert.Equal(new[] { 1, 2 }, Get<List<int>>(host, "choosenDuelPlayers"));
+
+        //Erneut geoeffnet: jede Liste einmal, keine alte Auswahl
+        host.CloseDuel();
+        host.DuelClick();
+        World.EndFrame();
+        Assert.Equal((1, 3, 0), (Get<Transform>(host, "duelHolder").childCount, Get<Transform>(host, "playerDuelHolder").childCount, Get<Transform>(host, "playerDuelSelectedHolder").childCount));
     }
 
     [Fact]

@@ -90,6 +90,11 @@ public class EditorTests : Szene
         c.ChangeCatgorieName();
         Assert.Equal("Musik", kopf.nameText.text);
         Assert.Equal("Musik", BoardSaver.LoadBoard(data + "/Boards/Quiz").categorieNames[1]);
+
+        //Eine Spalte: kein Abstand statt Division durch 0
+        SaveBoard("Schmal", 1, 2);
+        c.BoardClick("Schmal");
+        Assert.Equal(0f, Get<Transform>(c, "boardHolder").GetComponent<GridLayoutGroup>().spacing.x);
     }
 
     [Fact]
@@ -117,14 +122,16 @@ public class EditorTests : Szene
         Assert.False(BoardSaver.LoadBoard(data + "/Boards/Quiz").finished);
     }
 
-    [Fact]
-    public void FragetypWechseltPanelsUndLineupBleibt()
+    [Theory]
+    [InlineData(2)]
+    [InlineData(7)]
+    public void FragetypWechseltPanelsUndLineupBleibt(int _typ)
     {
         SaveBoard("Quiz");
         CreateScript c = Editor();
         c.BoardClick("Quiz");
         c.QuestionClick(0, 0);
-        Get<TMP_Dropdown>(c, "typeDropdown").value = 2;
+        Get<TMP_Dropdown>(c, "typeDropdown").value = _typ;
         Assert.True(Shown(c, "lineupQuestion"));
         Assert.False(Shown(c, "normalQuestion"));
         Transform lineup = Get<Transform>(c, "lineupHolder");

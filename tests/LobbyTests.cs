@@ -2,9 +2,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using AnotherFileBrowser.Windows;
+using Mirror;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 public class LobbyTests : Szene
@@ -26,6 +28,31 @@ public class LobbyTests : Szene
             Assert.Equal(new[] { "Anna", "Ben" }, Namen(Get<Transform>(s, "playerLobbyItemHolder")));
         }
         Assert.Equal((0, 1), (Get<int>(p[1], "playerID"), Get<int>(p[2], "playerID")));
+    }
+
+    [Fact]
+    public void SpaeterBenannterSpielerZaehltJedenNamenEinmal()
+    {
+        SaveBoard("Quiz");
+        Manager<MainMenue>().HostGame();
+        NetworkManager netz = GameObject.FindGameObjectWithTag("NetworkManager").GetComponent<NetworkManager>();
+        netz.StartClient();
+        netz.StartClient();
+        SpielManager[] p = Peers();
+        (Get<TMP_InputField>(p[2], "nameInput").text, Get<TMP_InputField>(p[1], "nameInput").text) = ("Ben", "Anna");
+        p[2].SubmitName();
+        p[1].SubmitName();
+        World.EndFrame();
+        Assert.All(p, s => Assert.Equal(new[] { "Ben", "Anna", "Ben", "Anna" }, Namen(Get<Transform>(s, "playerLobbyItemHolder")).Concat(Get<List<string>>(s, "playerNames"))));
+        Assert.Equal(1, Get<int>(p[1], "playerID"));
+    }
+
+    [Fact]
+    public void EinspaltigesBrettHatKeinenAbstand()
+    {
+        SaveBoard("Quiz", 1, 1);
+        SpielManager[] p = Starte(Spiel("Anna"));
+        Assert.Equal((0f, 0f), (Get<Transform>(p[0], "hostBoardHolder").GetComponent<GridLayoutGroup>().spacing.x, Get<Transform>(p[1], "playerBoardHolder").GetComponent<GridLayoutGroup>().spacing.x));
     }
 
     [Fact]

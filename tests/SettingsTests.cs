@@ -66,6 +66,7 @@ public class SettingsTests : Szene
         SettingsScript s = Panel;
         s.SwitchPanel(2);
         s.SwitchPanel(1);
+        s.SwitchPanel(1);
         GameObject[] tabs = Get<GameObject[]>(s, "tabs");
         Assert.Equal((false, true, false), (tabs[0].activeSelf, tabs[1].activeSelf, tabs[2].activeSelf));
         Assert.Equal(new Color(0.5f, 0.5f, 0.5f), Get<Image[]>(s, "tabBtns")[1].color);
