@@ -43,7 +43,11 @@ public class LobbyTests : Szene
         p[2].SubmitName();
         p[1].SubmitName();
         World.EndFrame();
-        Assert.All(p, s => Assert.Equal(new[] { "Ben", "Anna", "Ben", "Anna" }, Namen(Get<Transform>(s, "playerLobbyItemHolder")).Concat(Get<List<string>>(s, "playerNames"))));
+        foreach (SpielManager s in p)
+        {
+            Assert.Equal(new[] { "Ben", "Anna" }, Get<List<string>>(s, "playerNames"));
+            Assert.Equal(new[] { "Ben", "Anna" }, Namen(Get<Transform>(s, "playerLobbyItemHolder")));
+        }
         Assert.Equal(1, Get<int>(p[1], "playerID"));
     }
 
