@@ -111,7 +111,7 @@ public class CreateScript : MonoBehaviour, IManager
         SceneManager.LoadScene(0);
     }
 
-    public void BackToMenue() //Zur端ck zum boardRepo/StartPanel
+    public void BackToMenue() //Zurück zum boardRepo/StartPanel
     {
         for (int i = 0; i < boardItemHolder.childCount; i++)
         {
@@ -130,12 +130,12 @@ public class CreateScript : MonoBehaviour, IManager
         GetComponent<AudioSource>().volume = settingsScript.settingsData.masterVolume / 100f * (settingsScript.settingsData.musicVolume / 100f);
     }
 
-    public void CloseSettings() //Schlie違t das Settingspanel
+    public void CloseSettings() //Schließt das Settingspanel
     {
         OpenSettings();
     }
 
-    public void UploadBoard() //L瓻t ein Platform Dependent File Browser 繳ber einen asynchronen callback ein Board hochladen
+    public void UploadBoard() //Lässt ein Platform Dependent File Browser über einen asynchronen callback ein Board hochladen
     {
         BrowserProperties bp = new BrowserProperties();
         bp.filter = "txt files (*.txt)|*.txt|All Files (*.*)|*.*";
@@ -147,7 +147,7 @@ public class CreateScript : MonoBehaviour, IManager
         });
     }
 
-    void LoadBoard(string _path) //L瓻t die Board, Question und Duellen Daten vom ausgew瓣hlten Ordner und tr瓣gt sie in den gleichen Pfad des BoardUploaders ein
+    void LoadBoard(string _path) //Lädt die Board, Question und Duellen Daten vom ausgewählten Ordner und trägt sie in den gleichen Pfad des BoardUploaders ein
     {
         Board _b = BoardSaver.LoadBoard(_path);
         if (_b == null) return;
@@ -263,7 +263,7 @@ public class CreateScript : MonoBehaviour, IManager
         newBoard = true;
     }
 
-    public void OpenStandardSettings() //额ber ein Button 繳ber dem Board wird das StandardSettingsPanel ge繳fnet
+    public void OpenStandardSettings() //Über ein Button über dem Board wird das StandardSettingsPanel geöffnet
     {
         boardPanel.SetActive(false);
         standardSettingsPanel.SetActive(true);
@@ -362,13 +362,13 @@ public class CreateScript : MonoBehaviour, IManager
         OpenQuestionEdit(collum, row);
     }
 
-    public void CategorieClick(int collum) //Der FaceButton 繳ber den Categorien wurde geklickt
+    public void CategorieClick(int collum) //Der FaceButton über den Categorien wurde geklickt
     {
         currCollum = collum;
         categorieNamePanel.SetActive(true);
     }
 
-    public void ChangeCatgorieName() //Der Name der Categorie wurde ge瓣ndert 
+    public void ChangeCatgorieName() //Der Name der Categorie wurde geändert 
     {
         board.categorieNames[currCollum] = categorieNameInput.text;
         headerButtonScripts[currCollum].nameText.text = board.categorieNames[currCollum];
@@ -376,7 +376,7 @@ public class CreateScript : MonoBehaviour, IManager
         categorieNamePanel.SetActive(false);
     }
 
-    public void OpenQuestionEdit(int collum, int row) //Ge繳fnet, wenn eine Question im Board geklickt wurde
+    public void OpenQuestionEdit(int collum, int row) //Geöffnet, wenn eine Question im Board geklickt wurde
     {
         categorieText.text = "Categorie: " + board.categorieNames[collum];
         currCollum = collum;
@@ -457,7 +457,7 @@ public class CreateScript : MonoBehaviour, IManager
         questionEditPanel.SetActive(true);
     }
 
-    public void SaveQuestionEdit() //Speichert die ge瓣nderten Fragendaten
+    public void SaveQuestionEdit() //Speichert die geänderten Fragendaten
     {
         GetComponent<AudioSource>().Stop();
 
@@ -513,7 +513,7 @@ public class CreateScript : MonoBehaviour, IManager
         boardPanel.SetActive(true);
     }
 
-    public void ChangeQuestionType(int _value) //Der Typ der Frage hat sich ge瓣ndert
+    public void ChangeQuestionType(int _value) //Der Typ der Frage hat sich geändert
     {
         type = _value;
         if (_value == 2 || _value == 7)
@@ -556,14 +556,14 @@ public class CreateScript : MonoBehaviour, IManager
 
     #region Questions
 
-    public void AddLineUp() //F端gt ein weiteres Lineupfeld hinzu
+    public void AddLineUp() //Fügt ein weiteres Lineupfeld hinzu
     {
         lineupItems.Add(Instantiate(lineupPrefab, lineupHolder).GetComponent<LineUpItemScript>());
     }
 
     void DisplayImage(bool _q) //Zeigt das Bild auf des RawImages im UI an
     {
-        if (_q) //f端r Frage
+        if (_q) //für Frage
         {
             frageImageDisplay.gameObject.SetActive(true);
             frageImageDisplay.texture = questionImage;
@@ -609,7 +609,7 @@ public class CreateScript : MonoBehaviour, IManager
         }
     }
 
-    public void SelectImage(bool _q) //W瓣hlt das anzuzeigende Bild
+    public void SelectImage(bool _q) //Wählt das anzuzeigende Bild
     {
         BrowserProperties bp = new BrowserProperties();
         bp.filter = "Image files (*.jpg, *.jpeg, *.jpe, *.jfif, *.png) | *.jpg; *.jpeg; *.jpe; *.jfif; *.png";
@@ -621,7 +621,7 @@ public class CreateScript : MonoBehaviour, IManager
         });
     }
 
-    IEnumerator LoadImage(string _path, bool _q) //L瓻dt Bild wenn aus urls wird 
+    IEnumerator LoadImage(string _path, bool _q) //Lädt Bild wenn aus urls wird 
     {
         using (UnityWebRequest uwr = UnityWebRequestTexture.GetTexture(_path))
         {
@@ -651,7 +651,7 @@ public class CreateScript : MonoBehaviour, IManager
         }
     }
 
-    public void SelectAudio(bool _q) //W瓣hlt das abzuspielende Audio
+    public void SelectAudio(bool _q) //Wählt das abzuspielende Audio
     {
         BrowserProperties bp = new BrowserProperties();
         bp.filter = "Audio files (*.mp3)| *.mp3";
@@ -663,7 +663,7 @@ public class CreateScript : MonoBehaviour, IManager
         });
     }
 
-    IEnumerator LoadAudio(string _path, bool _q) //L瓻dt Audio wenn aus urls
+    IEnumerator LoadAudio(string _path, bool _q) //Lädt Audio wenn aus urls
     {
         using (UnityWebRequest uwr = UnityWebRequestMultimedia.GetAudioClip(_path, AudioType.MPEG))
         {

@@ -5,7 +5,7 @@ public class LineUpItemScript : MonoBehaviour
 {
     public TMP_InputField lineUpInput;
 
-    public void AddLineUp() //Lineup hinzuf端gen
+    public void AddLineUp() //Lineup hinzufügen
     {
         GameObject.FindGameObjectWithTag("Manager").GetComponent<CreateScript>().AddLineUp();
     }
