@@ -71,7 +71,7 @@ public class MainMenue : MonoBehaviour, IManager
         for (int i = 0; i < lobbyIDs.Count; i++) {
             if (lobbyIDs[i].m_SteamID == result.m_ulSteamIDLobby) {
 
-                string data = SteamMatchmaking.GetLobbyData((CSteamID)lobbyIDs[i].m_SteamID, "hostName");
+                string data = SteamMatchmaking.GetLobbyData(lobbyIDs[i], "hostName");
 
                 if (string.IsNullOrEmpty(data))
                     continue;
@@ -91,8 +91,8 @@ public class MainMenue : MonoBehaviour, IManager
                 Debug.Log("Can Do");
 
                 LobbyItemScript li = Instantiate(lobbyItemPrefab, lobbyContainer).GetComponent<LobbyItemScript>();
-                li.lobbyID = (CSteamID)lobbyIDs[i].m_SteamID;
-                li.nameText.text = SteamMatchmaking.GetLobbyData(((CSteamID)lobbyIDs[i].m_SteamID), "name");
+                li.lobbyID = lobbyIDs[i];
+                li.nameText.text = SteamMatchmaking.GetLobbyData(lobbyIDs[i], "name");
                 lobbieEntries.Add(li);
             }
         }

@@ -234,8 +234,8 @@ public class SpielManager : NetworkBehaviour, IManager
     {
         settingsPanel.SetActive(!settingsPanel.activeSelf);
 
-        audioSource.volume = (float)(settingsScript.settingsData.masterVolume / 100f * (settingsScript.settingsData.musicVolume / 100f));
-        soundSource.volume = (float)(settingsScript.settingsData.masterVolume / 100f * (settingsScript.settingsData.soundVolume / 100f));
+        audioSource.volume = settingsScript.settingsData.masterVolume / 100f * (settingsScript.settingsData.musicVolume / 100f);
+        soundSource.volume = settingsScript.settingsData.masterVolume / 100f * (settingsScript.settingsData.soundVolume / 100f);
     }
     public void CloseSettings()
     {
@@ -466,8 +466,8 @@ public class SpielManager : NetworkBehaviour, IManager
 
         questionAnswered = new bool[col, row];
 
-        hostBoardHolder.GetComponent<GridLayoutGroup>().cellSize = new Vector2(1300 / ((float)col + 0.5f), 700 / ((float)row + 1.5f));
-        hostBoardHolder.GetComponent<GridLayoutGroup>().spacing = new Vector2(col > 1 ? 1300 / (((float)col + 0.5f) * (col - 1) * 2f) : 0, 700 / (((float)row + 1.5f) * row * 2f));
+        hostBoardHolder.GetComponent<GridLayoutGroup>().cellSize = new Vector2(1300 / (col + 0.5f), 700 / (row + 1.5f));
+        hostBoardHolder.GetComponent<GridLayoutGroup>().spacing = new Vector2(col > 1 ? 1300 / ((col + 0.5f) * (col - 1) * 2f) : 0, 700 / ((row + 1.5f) * row * 2f));
 
         boardButtonScripts = new List<List<BoardButtonScript>>();
         for (int _col = 0; _col < col; _col++)
@@ -514,8 +514,8 @@ public class SpielManager : NetworkBehaviour, IManager
         int col = board.categorieNames.Length;
         int row = board.rows;
 
-        playerBoardHolder.GetComponent<GridLayoutGroup>().cellSize = new Vector2(1500 / ((float)col + 0.5f), 750 / ((float)row + 1.5f));
-        playerBoardHolder.GetComponent<GridLayoutGroup>().spacing = new Vector2(col > 1 ? 1500 / (((float)col + 0.5f) * (col - 1) * 2f) : 0, 750 / (((float)row + 1.5f) * row * 2f));
+        playerBoardHolder.GetComponent<GridLayoutGroup>().cellSize = new Vector2(1500 / (col + 0.5f), 750 / (row + 1.5f));
+        playerBoardHolder.GetComponent<GridLayoutGroup>().spacing = new Vector2(col > 1 ? 1500 / ((col + 0.5f) * (col - 1) * 2f) : 0, 750 / ((row + 1.5f) * row * 2f));
 
         boardButtonScripts = new List<List<BoardButtonScript>>();
         for (int _col = 0; _col < col; _col++)

@@ -11,7 +11,6 @@ namespace Steamworks
     {
         public ulong m_SteamID;
         public CSteamID(ulong id) { m_SteamID = id; }
-        public static explicit operator CSteamID(ulong id) => new CSteamID(id);
         public override string ToString() => m_SteamID.ToString();
     }
 
