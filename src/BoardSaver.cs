@@ -121,10 +121,7 @@ public class BoardSaver : MonoBehaviour
             formatter.Binder = new SaveDataBinder();
             using FileStream stream = new FileStream(path + "/BoardInfo.BrainLag", FileMode.Open);
 
-            Board board = formatter.Deserialize(stream) as Board;
-            stream.Close();
-
-            return board;
+            return formatter.Deserialize(stream) as Board;
         }
         catch (Exception){}
 
@@ -139,10 +136,7 @@ public class BoardSaver : MonoBehaviour
             formatter.Binder = new SaveDataBinder();
             using FileStream stream = new FileStream(path + "/Questions/" + _name + ".BrainLag", FileMode.Open);
 
-            Question question = formatter.Deserialize(stream) as Question;
-            stream.Close();
-
-            return question;
+            return formatter.Deserialize(stream) as Question;
         }
         catch (Exception){}
 
@@ -156,10 +150,7 @@ public class BoardSaver : MonoBehaviour
             formatter.Binder = new SaveDataBinder();
             using FileStream stream = new FileStream(path + "/Questions/D-" + _index.ToString() + ".BrainLag", FileMode.Open);
 
-            Duel duel = formatter.Deserialize(stream) as Duel;
-            stream.Close();
-
-            return duel;
+            return formatter.Deserialize(stream) as Duel;
         }
         catch (Exception){}
 

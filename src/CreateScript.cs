@@ -303,8 +303,6 @@ public class CreateScript : MonoBehaviour, IManager
                 boardHolder.GetComponent<GridLayoutGroup>().cellSize = new Vector2(1650 / (_collums + 0.5f), 950 / (_rows + 1.5f));
                 boardHolder.GetComponent<GridLayoutGroup>().spacing = new Vector2(_collums > 1 ? 1650 / ((_collums + 0.5f) * (_collums - 1) * 2) : 0, 950 / ((_rows + 1.5f) * _rows * 2));
                 questions = new List<List<Question>>();
-
-                questions = new List<List<Question>>();
                 for (int i = 0; i < headerButtonScripts.Count; i++)
                 {
                     Destroy(headerButtonScripts[i].gameObject);

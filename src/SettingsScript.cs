@@ -169,10 +169,7 @@ public class SettingsScript : MonoBehaviour
             formatter.Binder = new SaveDataBinder();
             using FileStream stream = new FileStream(Application.persistentDataPath + "/Settings.QuizConfig", FileMode.Open);
 
-            SettingsData loadSettings = formatter.Deserialize(stream) as SettingsData;
-            stream.Close();
-
-            settingsData = loadSettings;
+            settingsData = formatter.Deserialize(stream) as SettingsData;
         }
         catch (Exception)
         {

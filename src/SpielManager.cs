@@ -436,8 +436,7 @@ public class SpielManager : NetworkBehaviour, IManager
             questions.Add(new List<Question>());
             for (int _row = 0; _row < board.rows; _row++)
             {
-                Question _question = BoardSaver.LoadQuestion("Q-" + _col + "-" + _row);
-                questions[_col].Add(_question);
+                questions[_col].Add(BoardSaver.LoadQuestion("Q-" + _col + "-" + _row));
             }
         }
         for (int _i = 0; _i < board.duels; _i++)
