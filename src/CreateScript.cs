@@ -223,10 +223,10 @@ public class CreateScript : MonoBehaviour, IManager
         {
             questions.Add(new List<Question>());
             boardButtonScripts.Add(new List<BoardButtonScript>());
-            HeaderButtonScript _go = Instantiate(headerPrefab, boardHolder).GetComponent<HeaderButtonScript>();
-            headerButtonScripts.Add(_go);
-            _go.nameText.text = board.categorieNames[i];
-            _go.collum = i;
+            HeaderButtonScript _header = Instantiate(headerPrefab, boardHolder).GetComponent<HeaderButtonScript>();
+            headerButtonScripts.Add(_header);
+            _header.nameText.text = board.categorieNames[i];
+            _header.collum = i;
 
             for (int j = 0; j < _rows; j++)
             {
@@ -321,10 +321,10 @@ public class CreateScript : MonoBehaviour, IManager
                 {
                     questions.Add(new List<Question>());
                     boardButtonScripts.Add(new List<BoardButtonScript>());
-                    HeaderButtonScript _go = Instantiate(headerPrefab, boardHolder).GetComponent<HeaderButtonScript>();
-                    headerButtonScripts.Add(_go);
-                    _go.nameText.text = "Empty Category";
-                    _go.collum = i;
+                    HeaderButtonScript _header = Instantiate(headerPrefab, boardHolder).GetComponent<HeaderButtonScript>();
+                    headerButtonScripts.Add(_header);
+                    _header.nameText.text = "Empty Category";
+                    _header.collum = i;
 
                     for (int j = 0; j < _rows; j++)
                     {
