@@ -407,7 +407,7 @@ public class SpielManager : NetworkBehaviour, IManager
     {
         if (currBoardName == "") return;
 
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < joker.Length; i++)
         {
             joker[i] = Mathf.Abs(int.Parse(jokerInputs[i].text));
         }
@@ -495,7 +495,7 @@ public class SpielManager : NetworkBehaviour, IManager
             PlayerItemScript playerItem = Instantiate(playerHostItemPrefab, playerHostItemHolder).GetComponent<PlayerItemScript>();
             playerItems.Add(playerItem);
 
-            for (int j = 0; j < 3; j++)
+            for (int j = 0; j < joker.Length; j++)
             {
                 playerItem.hostJokerAnz[j].text = joker[j].ToString();
             }
@@ -543,7 +543,7 @@ public class SpielManager : NetworkBehaviour, IManager
             PlayerItemScript playerItem = Instantiate(playerItemPrefab, playerItemHolder).GetComponent<PlayerItemScript>();
             playerItems.Add(playerItem);
 
-            for (int j = 0; j < 3; j++)
+            for (int j = 0; j < joker.Length; j++)
             {
                 if(joker[j] > 0)
                 {
