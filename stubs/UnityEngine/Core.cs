@@ -57,7 +57,7 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
-        // Regel 1: leere serialisierte Referenzen bekommen leere Objekte, dann Awake und Start
+        // Leere serialisierte Referenzen bekommen leere Objekte, dann Awake und Start
         public Component AddComponent(Type type)
         {
             Component c = (Component)Activator.CreateInstance(type, true);
@@ -90,7 +90,7 @@ namespace UnityEngine
             return type == typeof(GameObject) ? go : go.GetComponent(type);
         }
 
-        // Regel 2: leere Objekte geben jede konkrete Komponente heraus
+        // Leere Objekte geben jede konkrete Komponente heraus
         public Component GetComponent(Type type)
         {
             if (type.IsAssignableFrom(typeof(RectTransform))) return transform;
@@ -117,7 +117,7 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        // Regel 3: Coroutinen laufen sofort bis zum Ende
+        // Coroutinen laufen sofort bis zum Ende
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             while (routine.MoveNext()) { }
@@ -187,7 +187,7 @@ namespace UnityEngine
 
     public static class Application
     {
-        // Regel 5: eine Einstellung; Tests setzen einen frischen Ordner
+        // Eine Einstellung; Tests setzen einen frischen Ordner
         public static string persistentDataPath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "QuizGame");
         public static string version = "0.0.0";
     }

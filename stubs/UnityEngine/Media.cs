@@ -58,7 +58,7 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public float volume = 1f;
-        // Regel 6: der gespielte Clip bleibt bis Stop
+        // Der gespielte Clip bleibt bis Stop
         public AudioClip playing { get; private set; }
         public void PlayOneShot(AudioClip clip) => playing = clip;
         public void Stop() => playing = null;
